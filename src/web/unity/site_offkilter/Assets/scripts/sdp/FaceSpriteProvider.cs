@@ -30,7 +30,7 @@ public class FaceSpriteProvider : MonoBehaviour {
   }
 
   public void SetFaceIndex(int theValue) {
-    if ((0 <= theValue) && (theValue < itsFaceSprites.Length) && (theValue != itsFaceIndex)) {
+    if ((0 <= theValue) && (theValue < itsBaseTexture.Length) && (theValue != itsFaceIndex)) {
       itsFaceIndex = theValue;
       MakeSprites();
     }
