@@ -23,7 +23,7 @@ public class MouseClickReceiver : MonoBehaviour {
     if (itsTargetType == enumTargetType.IGNORE) {
       return false;
     }
-    itsDelegate?.Invoke(theButton);
+    itsDelegate(theButton);
     return true;
   }
 
