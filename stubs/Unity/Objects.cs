@@ -96,11 +96,6 @@ namespace UnityEngine
       return default;
     }
 
-    public T AddComponent<T>() where T : Component
-    {
-      return (T)AddComponent(typeof(T));
-    }
-
     public Component AddComponent(Type theType)
     {
       var theComponent = (Component)Activator.CreateInstance(theType, true);
