@@ -68,7 +68,7 @@ namespace UnityEngine
     /// <summary>
     /// The enabled components of type T on active objects of the scene, in hierarchy order.
     /// </summary>
-    public static List<T> Running<T>() where T : Behaviour
+    internal static List<T> Running<T>() where T : Behaviour
     {
       var theFound = new List<T>();
       foreach (GameObject theRoot in itsRoots) {
@@ -256,7 +256,6 @@ namespace UnityEngine
 
     public static string FilePath
     {
-      get => itsFilePath;
       set
       {
         itsFilePath = value;
