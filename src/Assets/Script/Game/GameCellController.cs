@@ -215,9 +215,9 @@ public class GameCellController : MonoBehaviour
 			ResetPathWorkAll();
 			itsPathLevel = 0;
 			itsPathDistance = 0;
-			for (var direaction=0 ; direaction < 4 ; direaction++) {
-				isFound |= itsNeighbor[direaction].SearchPathSub(
-					pathWork, direaction, 1, 1, itsValue
+			for (var direction=0 ; direction < 4 ; direction++) {
+				isFound |= itsNeighbor[direction].SearchPathSub(
+					pathWork, direction, 1, 1, itsValue
 				);
 			}
 		}
@@ -301,8 +301,8 @@ public class GameCellController : MonoBehaviour
 	{
 		var  accumulate = 0;
 
-		for (var direaction=0 ; direaction < 4 ; direaction++) {
-			if (!itsNeighbor[direaction].GetPresence()) accumulate++;
+		for (var direction=0 ; direction < 4 ; direction++) {
+			if (!itsNeighbor[direction].GetPresence()) accumulate++;
 		}
 		return accumulate;
 	}
