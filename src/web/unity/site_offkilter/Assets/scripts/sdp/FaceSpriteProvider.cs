@@ -17,14 +17,14 @@ public class FaceSpriteProvider : MonoBehaviour {
     Texture2D theTexture = itsBaseTexture[itsFaceIndex];
     Vector2 thePivot = new Vector2(0.5f, 0.5f);
     float thePixelUnit = 80f;
-    uint theMeshExtrud = 0;
+    uint theMeshExtrude = 0;
     SpriteMeshType theMeshType = SpriteMeshType.FullRect;
     Rect theRect = new Rect(0f, 0f, 42.5f, 42.5f);
     for (int i = 0; i < 6; i++) {
       theRect.y = i * 42.5f;
       for (int j = 0; j < 6; j++) {
         theRect.x = j * 42.5f;
-        itsFaceSprites[i * 6 + j] = Sprite.Create(theTexture, theRect, thePivot, thePixelUnit, theMeshExtrud, theMeshType);
+        itsFaceSprites[i * 6 + j] = Sprite.Create(theTexture, theRect, thePivot, thePixelUnit, theMeshExtrude, theMeshType);
       }
     }
   }

@@ -33,7 +33,7 @@ public class GameSpriteProvider : MonoBehaviour {
     Vector4 theBorder = new Vector4(12f, 12f, 12f, 12f);
     float thePixelUnit = 200f;
     float theCellPixelUnit = 80f;
-    uint theMeshExtrud = 0;
+    uint theMeshExtrude = 0;
     SpriteMeshType theMeshType = SpriteMeshType.FullRect;
 
     Rect theRect = new Rect(2f, 2f, 60f, 60f);
@@ -41,7 +41,7 @@ public class GameSpriteProvider : MonoBehaviour {
       theRect.x = 450 + i * 64;
       for (int j = 0; j < 4; j++) {
         theRect.y = 194 - j * 64;
-        itsButtonSprites[i * 4 + j] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelUnit, theMeshExtrud, theMeshType);
+        itsButtonSprites[i * 4 + j] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelUnit, theMeshExtrude, theMeshType);
       }
     }
 
@@ -50,25 +50,25 @@ public class GameSpriteProvider : MonoBehaviour {
     theRect.y = 42f;
     for (int i = 0; i < 5; i++) {
       theRect.x = 290 + i * 32;
-      itsTabFrameSprites[i] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelUnit, theMeshExtrud, theMeshType, theBorder);
+      itsTabFrameSprites[i] = Sprite.Create(itsBaseTexture, theRect, thePivot, thePixelUnit, theMeshExtrude, theMeshType, theBorder);
     }
 
-    itsSliderSprites[0] = Sprite.Create(itsBaseTexture, new Rect(290f, 2f, 36f, 36f), thePivot, thePixelUnit, theMeshExtrud, theMeshType, theBorder);
+    itsSliderSprites[0] = Sprite.Create(itsBaseTexture, new Rect(290f, 2f, 36f, 36f), thePivot, thePixelUnit, theMeshExtrude, theMeshType, theBorder);
     itsSliderSprites[1] = itsSliderSprites[0];
-    itsSliderSprites[2] = Sprite.Create(itsBaseTexture, new Rect(332f, 4f, 32f, 32f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
+    itsSliderSprites[2] = Sprite.Create(itsBaseTexture, new Rect(332f, 4f, 32f, 32f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
 
-    itsToggleSprites[0] = Sprite.Create(itsBaseTexture, new Rect(372f, 4f, 32f, 32f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
-    itsToggleSprites[1] = Sprite.Create(itsBaseTexture, new Rect(420f, 12f, 16f, 16f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
+    itsToggleSprites[0] = Sprite.Create(itsBaseTexture, new Rect(372f, 4f, 32f, 32f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
+    itsToggleSprites[1] = Sprite.Create(itsBaseTexture, new Rect(420f, 12f, 16f, 16f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
 
-    itsUiFrameSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 42f, 28f, 28f), thePivot, thePixelUnit, theMeshExtrud, theMeshType, theBorder);
+    itsUiFrameSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 42f, 28f, 28f), thePivot, thePixelUnit, theMeshExtrude, theMeshType, theBorder);
 
-    itsWinSizeLabelSprite = Sprite.Create(itsBaseTexture, new Rect(66f, 98f, 220f, 28f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
-    itsAudioLabelSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 98f, 60f, 28f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
-    itsTitleSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 130f, 348f, 124f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
-    itsPlaneSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 2f, 28f, 28f), thePivot, thePixelUnit, theMeshExtrud, theMeshType, theBorder);
+    itsWinSizeLabelSprite = Sprite.Create(itsBaseTexture, new Rect(66f, 98f, 220f, 28f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
+    itsAudioLabelSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 98f, 60f, 28f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
+    itsTitleSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 130f, 348f, 124f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
+    itsPlaneSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 2f, 28f, 28f), thePivot, thePixelUnit, theMeshExtrude, theMeshType, theBorder);
 
-    itsCellSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 2f, 80f, 80f), thePivot, theCellPixelUnit, theMeshExtrud, theMeshType);
-    itsBaseSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 2f, 28f, 28f), thePivot, theCellPixelUnit, theMeshExtrud, theMeshType, theBorder);
+    itsCellSprite = Sprite.Create(itsBaseTexture, new Rect(2f, 2f, 80f, 80f), thePivot, theCellPixelUnit, theMeshExtrude, theMeshType);
+    itsBaseSprite = Sprite.Create(itsBaseTexture, new Rect(258f, 2f, 28f, 28f), thePivot, theCellPixelUnit, theMeshExtrude, theMeshType, theBorder);
 
   }
 

@@ -20,10 +20,10 @@ public class ResultAction : MonoBehaviour {
     itsResultImage = itsResultObject.GetComponent<Image>();
     Vector2 thePivot = new Vector2(0.5f, 0.5f);
     float thePixelUnit = 100f;
-    uint theMeshExtrud = 0;
+    uint theMeshExtrude = 0;
     SpriteMeshType theMeshType = SpriteMeshType.FullRect;
-    itsClearSprite = Sprite.Create(itsBaseTexture, new Rect(0f, 128f, 256f, 128f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
-    itsDeadendSprite = Sprite.Create(itsBaseTexture, new Rect(0f, 0f, 256f, 128f), thePivot, thePixelUnit, theMeshExtrud, theMeshType);
+    itsClearSprite = Sprite.Create(itsBaseTexture, new Rect(0f, 128f, 256f, 128f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
+    itsDeadendSprite = Sprite.Create(itsBaseTexture, new Rect(0f, 0f, 256f, 128f), thePivot, thePixelUnit, theMeshExtrude, theMeshType);
   }
 
   public void ShowResult(bool theClearFlag) {
